@@ -1,0 +1,78 @@
+using UnityEngine;
+using Xunit;
+
+// The stand-in holds one scene at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The jobs of the game, played through examples/Play's own scene and frames.
+public class GameTests
+{
+    const string LevelOne = "   .   1   _  -1   .";
+    const string LevelOneMovedRight = "   .   _   1  -1   .";
+
+    // Starts Play with this level saved (0: no saved progress) and returns its first screen.
+    internal static string Start(int savedLevel)
+    {
+        PlayerPrefs.SetInt("_Level", savedLevel);
+        Play.Start();
+        return Play.Screen();
+    }
+
+    static string FirstLine(string screen) => screen.Split('\n')[0];
+
+    [Fact]
+    public void StartOpensLevelOneWithItsHintOrTheSavedLevelWithPre()
+    {
+        string fresh = Start(0);
+        Assert.Equal("level 壹  showing: BtnRestart hint", FirstLine(fresh));
+        Assert.Contains(LevelOne, fresh);
+        Assert.Equal("level 壹拾贰  showing: BtnRestart BtnPre", FirstLine(Start(12)));
+        Assert.Equal("level 贰拾  showing: BtnRestart BtnPre", FirstLine(Start(20)));
+    }
+
+    [Fact]
+    public void KeySlidesATileOneCell()
+    {
+        Start(0);
+        Assert.Contains(LevelOneMovedRight, Play.Do("d"));
+    }
+
+    [Fact]
+    public void SwipeSlidesATileOneCell()
+    {
+        Start(0);
+        Assert.Contains(LevelOneMovedRight, Play.Do("swipe right"));
+    }
+
+    [Fact]
+    public void SpaceAndRestartButtonBuildTheLevelAfresh()
+    {
+        Start(0);
+        Play.Do("d");
+        Assert.Contains(LevelOne, Play.Do("space"));
+        Play.Do("d");
+        Assert.Contains(LevelOne, Play.Do("click BtnRestart"));
+    }
+
+    [Fact]
+    public void PreAndNextBrowseTheUnlockedLevels()
+    {
+        Start(3);
+        Assert.Equal("BtnNext is not showing\n", Play.Do("click BtnNext"));
+        Assert.Equal("level 贰  showing: BtnRestart BtnNext BtnPre", FirstLine(Play.Do("click BtnPre")));
+        Assert.Equal("level 壹  showing: BtnRestart BtnNext", FirstLine(Play.Do("click BtnPre")));
+        Assert.Equal("BtnPre is not showing\n", Play.Do("click BtnPre"));
+        Play.Do("click BtnNext");
+        Assert.Equal("level 叁  showing: BtnRestart BtnPre", FirstLine(Play.Do("click BtnNext")));
+    }
+
+    [Fact]
+    public void WinShowsAndSavesTheNextLevelWhichTheNextStartOpens()
+    {
+        Start(0);
+        Play.Do("d");
+        Assert.Equal("level 贰  showing: BtnRestart BtnPre", FirstLine(Play.Do("d")));
+        Play.Start();
+        Assert.Equal("level 贰  showing: BtnRestart BtnPre", FirstLine(Play.Screen()));
+    }
+}
