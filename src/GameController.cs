@@ -901,7 +901,7 @@ public class GameController : MonoBehaviour
                 }//不能兑换
                 else
                 {
-                    IncorrectObjs.Add(GameObject.Find(toBlcok.name + "word/BG").GetComponent<SpriteRenderer>());
+                    IncorrectObjs.Add(GameObject.Find(toBlcok.name + "/word/BG").GetComponent<SpriteRenderer>());
                 }
             }
             //碰到空地

@@ -76,3 +76,16 @@ public class GameTests
         Assert.Equal("level 贰  showing: BtnRestart BtnPre", FirstLine(Play.Screen()));
     }
 }
+
+public class BumpTests
+{
+    [Fact]
+    public void TileBumpingOneItCannotJoinStaysWhileTheOthersMove()
+    {
+        GameTests.Start(8);
+        string screen = Play.Do("a");
+        Assert.Contains("   .   .  15   1   _", screen);
+        Assert.Contains("   .   1  15   _   .", screen);
+        Assert.Contains("   .   _   1  15   .", Play.Do("d"));
+    }
+}
