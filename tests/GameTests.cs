@@ -89,3 +89,58 @@ public class BumpTests
         Assert.Contains("   .   _   1  15   .", Play.Do("d"));
     }
 }
+
+public class WordTableTests
+{
+    // A winning key sequence for each level, from shared/word-table.md.
+    static readonly string[] Wins =
+    {
+        "dd", "aaaaddw", "waas", "aadw", "aasd", "waadw", "dwwdwsas", "dsswaaw", "wdwassd", "awdsddsawsa",
+        "asaawdwdsawawasawawdwssddssa", "aadsd", "ssawdwdsdsaa", "asswwwwsasd", "wwwsaasdd",
+        "waasdssawwddwdwassaassddd", "wdwddsdsaasawwdddwwaaa", "aaaadsdwwdd", "sawawadsdsdwdwdasasa",
+        "wwddsswwawaadsdwdasssdds",
+    };
+
+    static readonly string[] Numerals =
+    {
+        "壹", "贰", "叁", "肆", "伍", "陆", "柒", "捌", "玖", "壹拾", "壹拾壹", "壹拾贰", "壹拾叁", "壹拾肆", "壹拾伍",
+        "壹拾陆", "壹拾柒", "壹拾捌", "壹拾玖", "贰拾",
+    };
+
+    static string Keys(string keys)
+    {
+        string screen = null;
+        foreach (char key in keys)
+        {
+            screen = Play.Do(key.ToString());
+        }
+        return screen;
+    }
+
+    [Fact]
+    public void MergeFormsTheTablesWordAndShowsItsCardTheFirstTimeOnly()
+    {
+        GameTests.Start(2);
+        string screen = Keys("aaaa");
+        Assert.Contains("   2   _   _   _   _", screen);
+        Assert.Contains("card 2  lín | 木 + 木 | 成片的树木，如树林", screen);
+        Assert.DoesNotContain("card", Play.Do("d"));
+        Play.Do("space");
+        screen = Keys("aaaa");
+        Assert.Contains("   2   _   _   _   _", screen);
+        Assert.DoesNotContain("card", screen);
+    }
+
+    [Fact]
+    public void EveryLevelIsWonByItsSequenceAndLevelTwentyStays()
+    {
+        GameTests.Start(0);
+        for (int level = 1; level <= 20; level++)
+        {
+            string screen = Keys(Wins[level - 1]);
+            Assert.StartsWith("level " + Numerals[System.Math.Min(level, 19)] + " ", screen);
+            Assert.Equal(System.Math.Min(level + 1, 20), PlayerPrefs.GetInt("_Level"));
+        }
+        Assert.DoesNotMatch(@"-\d", Play.Screen());
+    }
+}
