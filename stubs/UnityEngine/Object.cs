@@ -105,9 +105,9 @@ namespace UnityEngine
         internal GameObject Clone(Transform parent)
         {
             var copy = new GameObject(name) { active = active };
+            copy.transform.parent = parent;
             copy.transform.localPosition = transform.localPosition;
             copy.transform.localScale = transform.localScale;
-            copy.transform.parent = parent;
             foreach (Component component in components.Skip(1))
             {
                 Component clone = component.Copy();
