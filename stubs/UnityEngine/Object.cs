@@ -177,10 +177,14 @@ namespace UnityEngine
                 Vector3 world = position;
                 parentTransform?.children.Remove(this);
                 parentTransform = value;
-                value?.children.Add(this);
-                localPosition = value == null
-                    ? world
-                    : new Vector3((world.x - value.position.x) / value.lossyScale.x, (world.y - value.position.y) / value.lossyScale.y);
+                if (value == null)
+                {
+                    localPosition = world;
+                    return;
+                }
+                value.children.Add(this);
+                Vector3 origin = value.position, scale = value.lossyScale;
+                localPosition = new Vector3((world.x - origin.x) / scale.x, (world.y - origin.y) / scale.y);
             }
         }
 
