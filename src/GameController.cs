@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using System.Xml.XPath;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Random = UnityEngine.Random;
 using Object = UnityEngine.Object;
 public class GameController : MonoBehaviour
 {

@@ -60,11 +60,6 @@ namespace UnityEngine
         public static float Abs(float f) => Math.Abs(f);
     }
 
-    // GameController names it in a using alias and calls none of its members.
-    public static class Random
-    {
-    }
-
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
