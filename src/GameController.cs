@@ -98,10 +98,6 @@ public class GameController : MonoBehaviour
 
     private APOS[,] Positions = new APOS[height, width];
 
-    public GameController()
-    {
-
-    }
     private void Awake()
     {
         Input.simulateMouseWithTouches = true;
