@@ -86,7 +86,7 @@ public class GameController : MonoBehaviour
 
     //1 块横前 2 块横后 3 竖上块竖下 4 竖下块竖上
     private Dictionary<int, int>[,] exchange = new Dictionary<int, int>[39,4];
-    private string[] pingyin = new string[39];
+    private string[] pinyin = new string[39];
     private string[] jieshao = new string[39];
     private string[] laiyuan = new string[39];
     private bool[] IsNewWord = new bool[39];
@@ -596,7 +596,7 @@ public class GameController : MonoBehaviour
                     float wj = MoveWord[i].transform.localPosition.y;
 
                     // The word sprite slides at path/0.08 per second. Its final position does not
-                    // come from this slide: collosion sets it to the cell centre or destroys it.
+                    // come from this slide: collision sets it to the cell centre or destroys it.
                     MoveWord[i].transform.localPosition = new Vector3(wi + (xx / 0.08f) * Time.deltaTime, wj + (yy / 0.08f) * Time.deltaTime);
                 }
             }
@@ -620,7 +620,7 @@ public class GameController : MonoBehaviour
                 {
                     choice = MoveObjs[i];
                     choicePos = GetPos(choice);
-                    collosion(StaticObj[i]);
+                    collision(StaticObj[i]);
                 }
                 ScaleTime = 0.1f;
             }
@@ -840,20 +840,20 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            GameObject toBlcok = GameObject.Find(ccc.name);
-            Pos toBlockPos = GetPos(toBlcok);
+            GameObject toBlock = GameObject.Find(ccc.name);
+            Pos toBlockPos = GetPos(toBlock);
             //判断距离隔一个不连续的格子不算
             if (Math.Abs(toBlockPos.i - choicePos.i) + Math.Abs(toBlockPos.j - choicePos.j) > 1)
             {
                 return;
             }
             //判断同一个物体
-            if(choice == toBlcok)
+            if(choice == toBlock)
             {
                 return;
             }
             //有碰上块
-            if (toBlcok.name.Contains("block"))
+            if (toBlock.name.Contains("block"))
             {
                 //判断兑换方向
                 int dir;
@@ -879,63 +879,63 @@ public class GameController : MonoBehaviour
                 }
 
                 int id1 = GetID(choice);
-                int id2 = GetID(toBlcok);
+                int id2 = GetID(toBlock);
                 //该物体可以兑换
                 if (exchange[id1,dir] != null && exchange[id1,dir].ContainsKey(id2))
                 {
                     MoveObjs.Add(choice);
                     MoveWord.Add(GameObject.Find(choice.name + "/word").GetComponent<Transform>());
-                    StaticObj.Add(toBlcok);
+                    StaticObj.Add(toBlock);
                 }//上个物体是可以移动的
-                else if (MoveObjs.Contains(toBlcok))
+                else if (MoveObjs.Contains(toBlock))
                 {
                     MoveObjs.Add(choice);
                     MoveWord.Add(GameObject.Find(choice.name + "/word").GetComponent<Transform>());
-                    StaticObj.Add(toBlcok);
+                    StaticObj.Add(toBlock);
                 }//不能兑换
                 else
                 {
-                    IncorrectObjs.Add(GameObject.Find(toBlcok.name + "/word/BG").GetComponent<SpriteRenderer>());
+                    IncorrectObjs.Add(GameObject.Find(toBlock.name + "/word/BG").GetComponent<SpriteRenderer>());
                 }
             }
             //碰到空地
-            if (toBlcok.name.Contains("empty"))
+            if (toBlock.name.Contains("empty"))
             {
                 MoveObjs.Add(choice);
                 MoveWord.Add(GameObject.Find(choice.name + "/word").GetComponent<Transform>());
-                StaticObj.Add(toBlcok);
+                StaticObj.Add(toBlock);
             }
             //碰到 待完成
-            if (toBlcok.name.Contains("waiting"))
+            if (toBlock.name.Contains("waiting"))
             {
                 int id1 = GetID(choice);
-                int id2 = GetID(toBlcok);
+                int id2 = GetID(toBlock);
                 // A slot stores the negative id of the tile it accepts, so a match sums to 0.
                 if (id1 + id2 == 0)
                 {
                     MoveObjs.Add(choice);
                     MoveWord.Add(GameObject.Find(choice.name + "/word").GetComponent<Transform>());
-                    StaticObj.Add(toBlcok);
+                    StaticObj.Add(toBlock);
                 }
                 else
                 {
-                    IncorrectObjs.Add(GameObject.Find(toBlcok.name+"/BG").GetComponent<SpriteRenderer>());
+                    IncorrectObjs.Add(GameObject.Find(toBlock.name+"/BG").GetComponent<SpriteRenderer>());
                 }
             }
         }
     }
     //互动方法
-    private void collosion(GameObject toBlcok)
+    private void collision(GameObject toBlock)
     {
         //如果碰到的是已经完成的物体就跳过
-        if (toBlcok.name.Contains("finished"))
+        if (toBlock.name.Contains("finished"))
         {
             return;
         }
 
-        Pos toBlockPos = GetPos(toBlcok);
+        Pos toBlockPos = GetPos(toBlock);
         //碰到 图块
-        if (toBlcok.name.Contains("block"))
+        if (toBlock.name.Contains("block"))
         {
             //判断兑换方向
             int dir;
@@ -960,13 +960,13 @@ public class GameController : MonoBehaviour
             }
 
             int id1 = GetID(choice);
-            int id2 = GetID(toBlcok);
+            int id2 = GetID(toBlock);
             //可以兑换
             if (exchange[id1, dir] != null && exchange[id1,dir].ContainsKey(id2))
             {
                 // The merge result replaces the stationary tile's word. The mover's word is
                 // destroyed and its cell renamed empty, so the moving cell is consumed.
-                GameObject.Find(toBlcok.name + "/word").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("字体/" + exchange[id1, dir][id2]);
+                GameObject.Find(toBlock.name + "/word").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("字体/" + exchange[id1, dir][id2]);
                 // The definition card appears only the first time a word is formed in a session,
                 // and stays for 4 s.
                 if (!IsNewWord[exchange[id1, dir][id2]])
@@ -976,13 +976,13 @@ public class GameController : MonoBehaviour
                     NewWordObj.SetActive(true);
                     IsNewWord[NewWord] = true;
                     NewWordObj.GetComponent<Image>().sprite = Resources.Load<Sprite>("字体/" + exchange[id1, dir][id2]);
-                    GameObject.Find("Canvas/Word/PinYin").GetComponent<Text>().text = pingyin[NewWord];
+                    GameObject.Find("Canvas/Word/PinYin").GetComponent<Text>().text = pinyin[NewWord];
                     GameObject.Find("Canvas/Word/From").GetComponent<Text>().text = laiyuan[NewWord];
                     GameObject.Find("Canvas/Word/JieShao").GetComponent<Text>().text = jieshao[NewWord];
                 }
 
-                ScaleObjs.Add(toBlcok);
-                foreach (var thisSpriteRenderer in GameObject.Find(toBlcok.name).GetComponentsInChildren<SpriteRenderer>())
+                ScaleObjs.Add(toBlock);
+                foreach (var thisSpriteRenderer in GameObject.Find(toBlock.name).GetComponentsInChildren<SpriteRenderer>())
                 {
                     thisSpriteRenderer.sortingOrder+=100;
                 }
@@ -993,34 +993,34 @@ public class GameController : MonoBehaviour
         }
 
         //碰到 空地
-        if (toBlcok.name.Contains("empty"))
+        if (toBlock.name.Contains("empty"))
         {
 
             GameObject choiceWord = GameObject.Find(choice.name + "/word");
 
             // The word is moved under the empty cell object and centred, and the two names swap
             // roles. The cell objects themselves never move.
-            choiceWord.transform.parent = toBlcok.transform;
+            choiceWord.transform.parent = toBlock.transform;
             choiceWord.GetComponent<Transform>().localPosition = new Vector3(0, 0);
 
-            toBlcok.name = "block(" + toBlockPos.i + "," + toBlockPos.j + ")";
+            toBlock.name = "block(" + toBlockPos.i + "," + toBlockPos.j + ")";
             choice.name = "empty(" + choicePos.i + "," + choicePos.j + ")";
         }
 
         //碰到 待完成块
-        if (toBlcok.name.Contains("waiting"))
+        if (toBlock.name.Contains("waiting"))
         {
             int id1 = GetID(choice);
-            int id2 = GetID(toBlcok);
+            int id2 = GetID(toBlock);
             if (id1 + id2 == 0)
             {
-                SpriteRenderer sr = GameObject.Find(toBlcok.name + "/BG").GetComponent<SpriteRenderer>();
+                SpriteRenderer sr = GameObject.Find(toBlock.name + "/BG").GetComponent<SpriteRenderer>();
 
                 sr.color = new Color(117/255f,168 / 255f, 159 / 255f); ;
                 // The new name has no coordinates and contains "finished", which takes the slot
                 // out of all later move checks. goal makes the name unique.
-                toBlcok.name = "finished" + goal;
-                foreach (var thisSpriteRenderer in GameObject.Find(toBlcok.name).GetComponentsInChildren<SpriteRenderer>())
+                toBlock.name = "finished" + goal;
+                foreach (var thisSpriteRenderer in GameObject.Find(toBlock.name).GetComponentsInChildren<SpriteRenderer>())
                 {
                     if (thisSpriteRenderer.name.Contains("finished"))
                         continue;
@@ -1034,8 +1034,8 @@ public class GameController : MonoBehaviour
                 // so they are scaled together.
                 if (goal == gameovergoal)
                 {
-                    FinalObj = GameObject.Find(toBlcok.name).GetComponent<Transform>();
-                    foreach (var thisSpriteRenderer in GameObject.Find(toBlcok.name).GetComponentsInChildren<SpriteRenderer>())
+                    FinalObj = GameObject.Find(toBlock.name).GetComponent<Transform>();
+                    foreach (var thisSpriteRenderer in GameObject.Find(toBlock.name).GetComponentsInChildren<SpriteRenderer>())
                     {
                         thisSpriteRenderer.sortingOrder += 100;
                     }
@@ -1170,7 +1170,7 @@ public class GameController : MonoBehaviour
                 }
                 }
 
-            pingyin[i - 1] = txts[i][9];
+            pinyin[i - 1] = txts[i][9];
             laiyuan[i - 1] = txts[i][10];
             // Columns from 11 onward are the meaning text that the comma split broke up. They are
             // joined back without the commas.
