@@ -59,7 +59,7 @@ public class GameController : MonoBehaviour
     private int NewWord;
     private GameObject NewWordObj;
     
-    private int DIRECTION;
+    private int direction;
 
     //是否可以移动
     private bool movable = true;
@@ -575,7 +575,7 @@ public class GameController : MonoBehaviour
             {
                 
                 float xx = 0, yy = 0;
-                switch (DIRECTION)
+                switch (direction)
                 {
                     case 0://上
                         yy = 1 * path;
@@ -716,7 +716,7 @@ public class GameController : MonoBehaviour
     {
         // Direction codes: 0 is +y (up), 1 is -y (down), 2 is -x (left), 3 is +x (right). The
         // Update slide and the key and swipe mapping all use the same codes.
-        DIRECTION = fangxiang;
+        direction = fangxiang;
         AllObjs = new List<Transform>();
         MoveObjs = new List<GameObject>();
         StaticObj = new List<GameObject>();
@@ -825,7 +825,7 @@ public class GameController : MonoBehaviour
     }
 
     //寻找可以移动的物体
-    private void FindMoveObjs(Collider2D ccc)
+    private void FindMoveObjs(Collider2D toCollider)
     {
         // Each tile is queued at most once per move.
         if (MoveObjs.Contains(choice))   //如果已经有确定可以移动的就不需要判断了
@@ -834,13 +834,13 @@ public class GameController : MonoBehaviour
         }
         // "finished" names carry no "(i,j)", so they must be rejected before GetPos would try to
         // parse them. A filled slot also never accepts another tile.
-        if (ccc.name.Contains("finished"))      //移动过来的是  已经做完的物体
+        if (toCollider.name.Contains("finished"))      //移动过来的是  已经做完的物体
         {
             return;
         }
         else
         {
-            GameObject toBlock = GameObject.Find(ccc.name);
+            GameObject toBlock = GameObject.Find(toCollider.name);
             Pos toBlockPos = GetPos(toBlock);
             //判断距离隔一个不连续的格子不算
             if (Math.Abs(toBlockPos.i - choicePos.i) + Math.Abs(toBlockPos.j - choicePos.j) > 1)
@@ -1190,9 +1190,9 @@ public class GameController : MonoBehaviour
         pos = new Pos();
         // A name such as "block(3,1)" splits into {"block","3","1",""}, so indices 1 and 2 are i
         // and j.
-        string[] curChoiceG = obj.name.Split('(', ',', ')');
-        pos.i = Int32.Parse(curChoiceG[1]);
-        pos.j = Int32.Parse(curChoiceG[2]);
+        string[] nameParts = obj.name.Split('(', ',', ')');
+        pos.i = Int32.Parse(nameParts[1]);
+        pos.j = Int32.Parse(nameParts[2]);
         return pos;
     }
     //关卡数字的中文版
