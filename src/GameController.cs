@@ -264,7 +264,7 @@ public class GameController : MonoBehaviour
                                     {-100,-100, 1,-100,-100} };
                 break;
             case 8:
-                board = new int[,]{ {-100,-100,-100,-100,- 100},
+                board = new int[,]{ {-100,-100,-100,-100,-100},
                                     {-100, 0,-100,-100,-100},
                                     {-100, 1, 15, -2,-100},
                                     {-16, 15, 1,-100,-100},
@@ -987,8 +987,7 @@ public class GameController : MonoBehaviour
                     thisSpriteRenderer.sortingOrder+=100;
                 }
                 Destroy(GameObject.Find(choice.name + "/word"));
-                int i = choicePos.i, j = choicePos.j;
-                choice.name = "empty(" + i + "," + j + ")";
+                choice.name = "empty(" + choicePos.i + "," + choicePos.j + ")";
             }
         }
 
@@ -1016,7 +1015,7 @@ public class GameController : MonoBehaviour
             {
                 SpriteRenderer sr = GameObject.Find(toBlock.name + "/BG").GetComponent<SpriteRenderer>();
 
-                sr.color = new Color(117/255f,168 / 255f, 159 / 255f); ;
+                sr.color = new Color(117/255f,168 / 255f, 159 / 255f);
                 // The new name has no coordinates and contains "finished", which takes the slot
                 // out of all later move checks. goal makes the name unique.
                 toBlock.name = "finished" + goal;
@@ -1027,8 +1026,7 @@ public class GameController : MonoBehaviour
                     thisSpriteRenderer.sortingOrder += 100;
                 }
                 Destroy(GameObject.Find(choice.name + "/word"));
-                int i = choicePos.i, j = choicePos.j;
-                choice.name = "empty(" + i + "," + j + ")";
+                choice.name = "empty(" + choicePos.i + "," + choicePos.j + ")";
                 goal++;
                 // On the last slot the win zoom starts, and getAllObjs collects every filled slot
                 // so they are scaled together.
@@ -1186,8 +1184,7 @@ public class GameController : MonoBehaviour
     //拿到物体的位置
     private Pos GetPos(GameObject obj)
     {
-        Pos pos;
-        pos = new Pos();
+        Pos pos = new Pos();
         // A name such as "block(3,1)" splits into {"block","3","1",""}, so indices 1 and 2 are i
         // and j.
         string[] nameParts = obj.name.Split('(', ',', ')');
